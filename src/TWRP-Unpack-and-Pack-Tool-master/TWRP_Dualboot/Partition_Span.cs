@@ -18,7 +18,7 @@ namespace PartitionSpan
             {
                 #region 讀分割檔
 
-                StreamReader sr = new StreamReader("Unpack\\parameter");
+                StreamReader sr = new StreamReader(Path.Combine("Unpack", "parameter"));
                 string msg = sr.ReadLine();
 
                 StringBuilder sb = new StringBuilder(msg + "\r\n" );
@@ -56,7 +56,7 @@ namespace PartitionSpan
 
                 #region 寫入分割檔
 
-                StreamWriter sw = new StreamWriter("Unpack\\parameter");
+                StreamWriter sw = new StreamWriter(Path.Combine("Unpack", "parameter"));
                 sw.Write(sb.ToString());
                 sw.Close();
                 
