@@ -29,15 +29,15 @@ namespace PartitionSpan
                     {
                         string[] text = msg.Split(',');
                         StringBuilder newsb = new StringBuilder(text[0]);
-                        bool flag = false;
+                        bool modified = false;
 
                         for (int i = 1; i < text.Length; i++)
                         {
                             //判斷是 物件段 或是已被修改過
-                            if (text[i].IndexOf("(userdata)") != -1 || flag == true )
+                            if (text[i].IndexOf("(userdata)") != -1 || modified == true )
                             {
                                 text[i] = SpanSpace(int.Parse(args[0]), text[i - 1], text[i]);
-                                flag = true;   
+                                modified = true;   
                             }
                             newsb.Append("," + text[i]);
                         }
