@@ -77,10 +77,9 @@ namespace PartitionSpan
         static string SpanSpace(int arg, string previous, string current)
         {
             #region 計算上段的End
-            string[] startadd = previous.Split('@');
-            string iniend = startadd[1];
-            string[] initial = iniend.Split('(');
-            long endadd = Convert.ToInt32(startadd[0].Replace("0x", ""), 16) + Convert.ToInt32(initial[0].Replace("0x", ""), 16);
+            string[] sizeAndStart = previous.Split('@');
+            string[] initial = sizeAndStart[1].Split('(');
+            long endadd = Convert.ToInt32(sizeAndStart[0].Replace("0x", ""), 16) + Convert.ToInt32(initial[0].Replace("0x", ""), 16);
             #endregion
 
             //sb = Data 或 User 只加在size上 endadd  其他則只轉調endadd即可.
@@ -97,8 +96,7 @@ namespace PartitionSpan
             }
             else
             {
-                string[] initial2 = current.Split('@');
-                sb.Append(initial2[0] );
+                sb.Append(current.Split('@')[0] );
             }
 
             return sb.ToString() + "@0x" + StringHex(endadd.ToString("X")) + "(" + category[1];
