@@ -105,7 +105,7 @@ namespace PartitionSpan
         {
             //0x05883d80
             string patternHex = "00000000";
-            return patternHex.Substring(0, 8 - msg.Length) + msg;
+            return patternHex.Substring(0, patternHex.Length - msg.Length) + msg;
         }
     }
 }
